@@ -1,0 +1,12 @@
+using AxMSTSCLib;
+using MSTSCLib;
+namespace RdpTest_Net8
+{
+    /// <summary>
+    /// Subclass adds no behaviour; it only exposes the version 9 client as a hostable control.
+    /// </summary>
+    public class MyAxMsRdpClient9NotSafeForScripting : AxMsRdpClient9NotSafeForScripting
+    {
+        public MyAxMsRdpClient9NotSafeForScripting() { }
+    }
+}
