@@ -120,14 +120,14 @@ namespace RdpTest_Net8
     /// <summary>
     /// RDP client control derived from AxMsRdpClient9NotSafeForScripting
     /// </summary>
-    public class MyAxMsRdpClient9NotSafeForScripting : AxMSTSCLib.AxMsRdpClient9NotSafeForScripting
+    public partial class MyAxMsRdpClient9NotSafeForScripting : AxMSTSCLib.AxMsRdpClient9NotSafeForScripting
     {
     }
 
     /// <summary>
     /// RDP client control derived from AxMsRdpClient10NotSafeForScripting
     /// </summary>
-    public class MyAxMsRdpClient10NotSafeForScripting : AxMSTSCLib.AxMsRdpClient10NotSafeForScripting
+    public partial class MyAxMsRdpClient10NotSafeForScripting : AxMSTSCLib.AxMsRdpClient10NotSafeForScripting
     {
     }
 
@@ -135,7 +135,7 @@ namespace RdpTest_Net8
     /// RDP client control derived from AxMsRdpClient11NotSafeForScripting
     /// Recommended for Windows 10/11
     /// </summary>
-    public class MyAxMsRdpClient11NotSafeForScripting : AxMSTSCLib.AxMsRdpClient11NotSafeForScripting
+    public partial class MyAxMsRdpClient11NotSafeForScripting : AxMSTSCLib.AxMsRdpClient11NotSafeForScripting
     {
     }
 }
