@@ -142,10 +142,13 @@ namespace RdpTest_Net8
             }
             catch (Exception ex)
             {
-                // Drops the field and clears the panel. The failed control is removed, so the next
-                // fallback attempt starts with an empty container.
+                // Disposes the failed control, drops the field, clears the panel and ends the layout
+                // suspended by BeginInitControl, so the next fallback attempt starts with an empty
+                // container whose layout still applies.
+                rdpClient11?.Dispose();
                 rdpClient11 = null;
                 this.panelRdpContainer.Controls.Clear();
+                this.panelRdpContainer.ResumeLayout(false);
                 
                 initializationLog.Add($"  FAILED: {ex.GetType().Name}: {ex.Message}");
                 
@@ -223,8 +226,10 @@ namespace RdpTest_Net8
             }
             catch (Exception ex)
             {
+                rdpClient10?.Dispose();
                 rdpClient10 = null;
                 this.panelRdpContainer.Controls.Clear();
+                this.panelRdpContainer.ResumeLayout(false);
                 
                 initializationLog.Add($"  FAILED: {ex.GetType().Name}: {ex.Message}");
                 
@@ -302,8 +307,10 @@ namespace RdpTest_Net8
             }
             catch (Exception ex)
             {
+                rdpClient9?.Dispose();
                 rdpClient9 = null;
                 this.panelRdpContainer.Controls.Clear();
+                this.panelRdpContainer.ResumeLayout(false);
                 
                 initializationLog.Add($"  FAILED: {ex.GetType().Name}: {ex.Message}");
                 
