@@ -363,14 +363,14 @@ namespace RdpTest_Net8
 
             // Counts polling rounds, not milliseconds. The loop allows at most 100 rounds of 15 ms
             // sleep, so creation gets about 1500 ms before giving up.
-            int totalTimeout = 0;
-            while (!ctrl.Created && totalTimeout < 100)
+            int pollRounds = 0;
+            while (!ctrl.Created && pollRounds < 100)
             {
                 Thread.Sleep(15);
                 // Pumps the message queue while waiting, because the control can only finish
                 // creating while window messages are processed on this UI thread.
                 Application.DoEvents();
-                totalTimeout += 1;
+                pollRounds += 1;
             }
             
             // A timeout is only logged here. The caller goes on to configure and wire the control
@@ -378,7 +378,7 @@ namespace RdpTest_Net8
             if (!ctrl.Created)
             {
                 // Turns the round count back into time, for example 100 rounds × 15 = 1500ms.
-                initializationLog.Add($"    WARNING: Control creation timed out after {totalTimeout * 15}ms");
+                initializationLog.Add($"    WARNING: Control creation timed out after {pollRounds * 15}ms");
             }
         }
 
