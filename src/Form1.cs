@@ -435,8 +435,7 @@ namespace RdpTest_Net8
         /// </summary>
         private void DisplayInitializationStatus()
         {
-            var logText = string.Join(Environment.NewLine, initializationLog);
-            this.txtLog.Text = logText;
+            this.txtLog.Text = string.Join(Environment.NewLine, initializationLog);
             
             // A null activeRdpClient means every version failed. Connect and the address box are
             // disabled, so btnConnect_Click is not reached without a client.
@@ -457,8 +456,8 @@ namespace RdpTest_Net8
             }
             else
             {
-                // Shortens the type name for display, for example MyAxMs RdpClient11
-                // NotSafeForScripting becomes "MsRdpClient11".
+                // Shortens the type name for display, for example MyAxMsRdpClient11NotSafeForScripting
+                // becomes "MsRdpClient11".
                 string clientType = activeRdpClient.GetType().Name.Replace("MyAxMs", "Ms").Replace("NotSafeForScripting", "");
                 this.lblStatus.Text = $"Ready - Using {clientType}";
             }
